@@ -803,7 +803,7 @@ namespace XTradeAssistant
 
                 try
                 {
-                    var jsonstring = webClient.DownloadString("https://www.bitstamp.net/api/v2/ticker/" + currencyPair.ToLower());
+                    var jsonstring = webClient.DownloadString((System.Environment.GetEnvironmentVariable("BITSTAMP_URL") ?? "https://www.bitstamp.net") + "/api/v2/ticker/" + currencyPair.ToLower());
 
                     var tickerResult = JsonConvert.DeserializeObject<BitstampTickerResult>(jsonstring);
 
@@ -829,7 +829,7 @@ namespace XTradeAssistant
                 // The pair key in the result differs from the requested pair (e.g. XXBTZUSD), so
                 // known keys are renamed to "Ticker" to match TickerValues. Other pairs, such as
                 // any non-USD one, leave result.Ticker null and throw on the next lines.
-                var jsonstring = webClient.DownloadString("https://api.kraken.com/0/public/Ticker?pair=" + currencyPair.ToUpper())
+                var jsonstring = webClient.DownloadString((System.Environment.GetEnvironmentVariable("KRAKEN_URL") ?? "https://api.kraken.com") + "/0/public/Ticker?pair=" + currencyPair.ToUpper())
                     .Replace("XXBTZUSD", "Ticker")
                     .Replace("XETHZUSD", "Ticker")
                     .Replace("XXMRZUSD", "Ticker")
@@ -839,9 +839,8 @@ namespace XTradeAssistant
 
                 var tickerResult = JsonConvert.DeserializeObject<KrakenTickerResult>(jsonstring);
 
-                // l holds today's low and the 24-hour low, and the first entry is taken. The last
-                // trade is in c.
-                string last = tickerResult.result.Ticker.l.First();
+                // c holds the last trade's price and volume; the price is the first entry.
+                string last = tickerResult.result.Ticker.c.First();
 
                 decimal lastD=0;
 

@@ -1,0 +1,121 @@
+// The app's jobs, through MainActivity as the device starts it, each on a fresh ta.db and against the ticker
+// stand-in on a free loopback port.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android;
+using Android.App;
+using SQLite;
+using Xunit;
+
+// The tests share the process's environment: HOME and the ticker addresses.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class AppTests : IDisposable
+{
+    readonly HttpListener tickers;
+    readonly string home = Directory.CreateTempSubdirectory().FullName;
+
+    public AppTests()
+    {
+        // ta.db lives in $HOME/Documents.
+        Directory.CreateDirectory(Path.Combine(home, "Documents"));
+        Environment.SetEnvironmentVariable("HOME", home);
+
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        tickers = Tickers.Start(port);
+        Environment.SetEnvironmentVariable("BITSTAMP_URL", "http://127.0.0.1:" + port);
+        Environment.SetEnvironmentVariable("KRAKEN_URL", "http://127.0.0.1:" + port);
+    }
+
+    public void Dispose()
+    {
+        tickers.Stop();
+        Directory.Delete(home, true);
+    }
+
+    static Activity Run(params string[] commands) => Go(Device.Start(), commands);
+
+    static Activity Go(Activity app, params string[] commands)
+    {
+        foreach (string command in commands)
+            Device.Do(app, command);
+        return app;
+    }
+
+    /// <summary>
+    /// What the screen shows for a view: its text, "(hint)" when empty, or a spinner's items with "[picked]".
+    /// </summary>
+    static string Show(Activity app, string id)
+    {
+        return Device.Screen(app).Split('\n').First(line => line.StartsWith(id + ": ")).Substring(id.Length + 2);
+    }
+
+    [Fact]
+    public void Start_OnEmptyDatabase_SeedsTheSpinnersAndMarkups_AndShowsKrakensLastTrade()
+    {
+        var app = Run();
+
+        Assert.Equal("[Kraken] Manual Bitstamp", Show(app, "exchangeSpinner"));
+        Assert.Equal("[BTC] ETH USDC USDT XMR", Show(app, "symbolSpinner"));
+        Assert.Equal("[USD] GBP EUR", Show(app, "currencySpinner"));
+        Assert.Equal("10%", Show(app, "MKUPEditText"));
+        Assert.Equal("0", Show(app, "MKUP2EditText"));
+        Assert.Equal("90120.50", Show(app, "lastTextView"));
+        Assert.Equal("99132.55", Show(app, "PriceEditText"));
+    }
+
+    [Fact]
+    public void Price_WithBitstamp_ShowsItsLastAndTime_AndZeroForAPairItDoesNotTrade()
+    {
+        var app = Run("pick exchangeSpinner Bitstamp", "tap priceButton");
+
+        Assert.Equal("90150.00", Show(app, "lastTextView"));
+        Assert.Matches(@"^\d\d/\d\d/\d\d \d\d:\d\d$", Show(app, "updatedTextView"));
+        Assert.Equal("99165.00", Show(app, "PriceEditText"));
+
+        Go(app, "pick symbolSpinner XMR", "tap priceButton");
+        Assert.Equal("0.00", Show(app, "lastTextView"));
+    }
+
+    [Fact]
+    public void Calc_WithManualLast_FromValue_FromTotal_AndFromCoins()
+    {
+        var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type MKUP2EditText 2", "type SOVEditText 100", "tap calcButton");
+        Assert.Equal("2.00000000", Show(app, "BTCEditText"));
+        Assert.Equal("112.00", Show(app, "TotalEditText"));
+
+        Go(app, "tap clearButton", "type TotalEditText 112", "tap calcButton");
+        Assert.Equal("100.00", Show(app, "SOVEditText"));
+
+        Go(app, "tap clearButton", "type BTCEditText 2", "tap calcButton");
+        Assert.Equal("112.00", Show(app, "TotalEditText"));
+        Assert.Equal("100.00", Show(app, "SOVEditText"));
+    }
+
+    [Fact]
+    public void Calc_ReadsTheMarkupWithOrWithoutPercent_AndAnEmptyOneAsZero()
+    {
+        var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type MKUPEditText 10", "type SOVEditText 100", "tap calcButton");
+        Assert.Equal("110.00", Show(app, "TotalEditText"));
+
+        Go(app, "type MKUPEditText", "tap calcButton");
+        Assert.Equal("0%", Show(app, "MKUPEditText"));
+        Assert.Equal("50.00", Show(app, "PriceEditText"));
+    }
+
+    [Fact]
+    public void Clear_EmptiesTheFields()
+    {
+        var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type SOVEditText 100", "tap calcButton",
+            "type walletEditText abc", "type CustEditText Ann", "tap clearButton");
+
+        foreach (string id in new[] { "SOVEditText", "BTCEditText", "PriceEditText", "TotalEditText", "walletEditText", "CustEditText" })
+            Assert.StartsWith("(", Show(app, id));
+    }
+}
