@@ -31,11 +31,10 @@ public static class Tickers
         listener.Start();
         new Thread(() =>
         {
+            // A connection that is closed while it is answered, as at Stop, is left.
             while (listener.IsListening)
             {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                Answer(context, trades);
+                try { Answer(listener.GetContext(), trades); } catch (Exception) { }
             }
         }) { IsBackground = true }.Start();
         return listener;
