@@ -171,24 +171,7 @@ namespace XTradeAssistant
 
                 // The first price is fetched from whichever exchange was restored above, so this
                 // must come after the defaults are selected.
-                switch(exchangeSpinner.SelectedItem.ToString())
-                {
-                    case "Bitstamp":
-                        UpdateLastFromBitstamp();
-                        break;
-
-                    case "Kraken":
-                        UpdateLastFromKraken();
-                        break;
-
-                    // Manual fetches nothing; the user types the price.
-                    case "Manual":
-                        break;
-
-                    default:
-                        break;
-
-                }
+                UpdateLast();
 
                 
 
@@ -515,14 +498,36 @@ namespace XTradeAssistant
 
         }
 
-        /// <summary>
-        /// Always uses Bitstamp, whatever exchange is selected.
-        /// </summary>
         private void PriceButton_Click(object sender, EventArgs e)
         {
             //Update the last from the exchange
-            UpdateLastFromBitstamp();
+            UpdateLast();
             
+        }
+
+        /// <summary>
+        /// Fetches the last price from the exchange that is picked.
+        /// </summary>
+        private void UpdateLast()
+        {
+            switch(exchangeSpinner.SelectedItem.ToString())
+            {
+                case "Bitstamp":
+                    UpdateLastFromBitstamp();
+                    break;
+
+                case "Kraken":
+                    UpdateLastFromKraken();
+                    break;
+
+                // Manual fetches nothing; the user types the price.
+                case "Manual":
+                    break;
+
+                default:
+                    break;
+
+            }
         }
 
 

@@ -84,6 +84,21 @@ public class AppTests : IDisposable
     }
 
     [Fact]
+    public void Price_FetchesFromThePickedExchange()
+    {
+        var app = Run("pick symbolSpinner ETH", "tap priceButton");
+        Assert.Equal("3050.20", Show(app, "lastTextView"));
+        Assert.Equal("3355.22", Show(app, "PriceEditText"));
+
+        Go(app, "pick exchangeSpinner Manual", "type lastTextView 50", "tap priceButton");
+        Assert.Equal("50", Show(app, "lastTextView"));
+
+        // Kraken names BTC with EUR XXBTZEUR, which GetPriceKraken does not read.
+        Go(app, "pick exchangeSpinner Kraken", "pick symbolSpinner BTC", "pick currencySpinner EUR", "tap priceButton");
+        Assert.Contains("Make sure your are connected to the internet.", Device.Screen(app));
+    }
+
+    [Fact]
     public void Calc_WithManualLast_FromValue_FromTotal_AndFromCoins()
     {
         var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type MKUP2EditText 2", "type SOVEditText 100", "tap calcButton");
