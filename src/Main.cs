@@ -186,6 +186,7 @@ namespace XTradeAssistant
                 // suppresses them, because Android can report the selection later.
                 exchangeSpinner.ItemSelected += ExchangeSpinnerOnItemSelected;
                 symbolSpinner.ItemSelected += SymbolSpinnerOnItemSelected;
+                currencySpinner.ItemSelected += CurrencySpinnerOnItemSelected;
 
             }
             catch (Exception ex)
@@ -348,9 +349,6 @@ namespace XTradeAssistant
         }
 
 
-        /// <summary>
-        /// This handler is never attached in OnCreate, so changing the currency is not saved.
-        /// </summary>
         void CurrencySpinnerOnItemSelected(object sender, AdapterView.ItemSelectedEventArgs itemSelectedEventArgs)
         {
             if (InsideSelectValue)

@@ -99,6 +99,32 @@ public class AppTests : IDisposable
     }
 
     [Fact]
+    public void Restart_BringsBackThePickedChoicesAndTheMarkups()
+    {
+        Run("pick exchangeSpinner Manual", "pick symbolSpinner ETH", "pick currencySpinner EUR",
+            "type lastTextView 50", "type MKUPEditText 5%", "type MKUP2EditText 3", "tap calcButton");
+
+        var app = Run();
+        Assert.Equal("Kraken [Manual] Bitstamp", Show(app, "exchangeSpinner"));
+        Assert.Equal("BTC [ETH] USDC USDT XMR", Show(app, "symbolSpinner"));
+        Assert.Equal("USD GBP [EUR]", Show(app, "currencySpinner"));
+        Assert.Equal("5%", Show(app, "MKUPEditText"));
+        Assert.Equal("3", Show(app, "MKUP2EditText"));
+    }
+
+    [Fact]
+    public void Start_WithAnotherDbVersion_RebuildsAndSeedsAfresh()
+    {
+        Run("pick currencySpinner EUR", "type MKUPEditText 5%", "tap calcButton");
+        using (var db = new SQLiteConnection(Path.Combine(home, "Documents", "ta.db")))
+            db.Execute("update TASetting set settingValue = ? where settingName = ?", "14", "DbVersion");
+
+        var app = Run();
+        Assert.Equal("[USD] GBP EUR", Show(app, "currencySpinner"));
+        Assert.Equal("10%", Show(app, "MKUPEditText"));
+    }
+
+    [Fact]
     public void Calc_WithManualLast_FromValue_FromTotal_AndFromCoins()
     {
         var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type MKUP2EditText 2", "type SOVEditText 100", "tap calcButton");
