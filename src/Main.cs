@@ -187,6 +187,9 @@ namespace XTradeAssistant
                 exchangeSpinner.ItemSelected += ExchangeSpinnerOnItemSelected;
                 symbolSpinner.ItemSelected += SymbolSpinnerOnItemSelected;
                 currencySpinner.ItemSelected += CurrencySpinnerOnItemSelected;
+                SOVEditText.AfterTextChanged += SOVEditText_AfterTextChanged;
+                BTCEditText.AfterTextChanged += BTCEditText_AfterTextChanged;
+                TotalEditText.AfterTextChanged += TotalEditText_AfterTextChanged;
 
             }
             catch (Exception ex)
@@ -765,11 +768,11 @@ namespace XTradeAssistant
 
         /// <summary>
         /// Typing in one of the three fields clears the other two, so Calc knows which one is the
-        /// input. None of these handlers is attached in OnCreate.
+        /// input. A field that is being cleared clears nothing more.
         /// </summary>
         void TotalEditText_AfterTextChanged(object sender, Android.Text.AfterTextChangedEventArgs e)
         {
-            if (!this.controlsLocked)
+            if (!this.controlsLocked && TotalEditText.Text != "")
             {
                 if (SOVEditText.Text != "") { SOVEditText.Text = ""; }
                 if (BTCEditText.Text != "") { BTCEditText.Text = ""; }
@@ -779,7 +782,7 @@ namespace XTradeAssistant
 
         void BTCEditText_AfterTextChanged(object sender, Android.Text.AfterTextChangedEventArgs e)
         {
-            if (!this.controlsLocked)
+            if (!this.controlsLocked && BTCEditText.Text != "")
             {
                 if (SOVEditText.Text != "") { SOVEditText.Text = ""; }
                 if (TotalEditText.Text != "") { TotalEditText.Text = ""; }
@@ -789,7 +792,7 @@ namespace XTradeAssistant
 
         void SOVEditText_AfterTextChanged(object sender, Android.Text.AfterTextChangedEventArgs e)
         {
-            if (!this.controlsLocked)
+            if (!this.controlsLocked && SOVEditText.Text != "")
             {
                 if (BTCEditText.Text != "") { BTCEditText.Text = ""; }
                 if (TotalEditText.Text != "") { TotalEditText.Text = ""; }

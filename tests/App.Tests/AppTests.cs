@@ -151,6 +151,20 @@ public class AppTests : IDisposable
     }
 
     [Fact]
+    public void TypingATotal_EmptiesTheValueAndTheCoins_AndCalcWorksFromIt()
+    {
+        var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type MKUP2EditText 2", "type SOVEditText 100", "tap calcButton",
+            "type TotalEditText 167");
+        Assert.Equal("(Value)", Show(app, "SOVEditText"));
+        Assert.Equal("(Coins)", Show(app, "BTCEditText"));
+        Assert.Equal("167", Show(app, "TotalEditText"));
+
+        Go(app, "tap calcButton");
+        Assert.Equal("150.00", Show(app, "SOVEditText"));
+        Assert.Equal("3.00000000", Show(app, "BTCEditText"));
+    }
+
+    [Fact]
     public void Clear_EmptiesTheFields()
     {
         var app = Run("pick exchangeSpinner Manual", "type lastTextView 50", "type SOVEditText 100", "tap calcButton",
