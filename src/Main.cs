@@ -650,7 +650,16 @@ namespace XTradeAssistant
 
         void CalcButton_Click(object sender, EventArgs e)
         {
-            Calc();
+            try
+            {
+                Calc();
+            }
+            catch (Exception exc)
+            {
+                // Calc stopped part-way, so its lock is removed here.
+                controlsLocked = false;
+                messageTextView.Text = exc.Message;
+            }
         }
 
         /**** Calculate, given SOV, BTC or TOTAL ******/
@@ -662,12 +671,12 @@ namespace XTradeAssistant
             decimal markup = this.GetMarkup();
             decimal markupflat = this.GetMarkupFlat();
 
-            // An empty or non-numeric last price throws here, and Calc catches nothing. A zero
-            // price makes the divisions below throw.
+            // An empty or non-numeric last price throws here, and a zero price makes the divisions
+            // below throw; CalcButton_Click shows the message.
             decimal last = decimal.Parse(lastTextView.Text);
             decimal thePrice = last * markup;
 
-            // If the Price field is empty it is filled here; the value branches overwrite it with
+            // If the Price field is empty it is filled here; each branch below overwrites it with
             // a rounded value anyway.
             if (PriceEditText.Text == "") { PriceEditText.Text = thePrice.ToString(); }
 
@@ -702,6 +711,7 @@ namespace XTradeAssistant
                 decimal theSOV1 = btc * last;
                 TotalEditText.Text = theTotal.ToString("0.00");
                 SOVEditText.Text = theSOV1.ToString("0.00");
+                PriceEditText.Text = thePrice.ToString("0.00");
             }
 
 
@@ -850,7 +860,8 @@ namespace XTradeAssistant
 
                 decimal lastD=0;
 
-                Decimal.TryParse(last, out lastD);
+                // Kraken writes a point as the decimal separator, whatever the phone's language.
+                Decimal.TryParse(last, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out lastD);
 
                 return lastD;
 

@@ -1,6 +1,7 @@
 // The app's jobs, through MainActivity as the device starts it, each on a fresh ta.db and against the ticker
 // stand-in on a free loopback port.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -68,6 +69,12 @@ public class AppTests : IDisposable
         Assert.Equal("0", Show(app, "MKUP2EditText"));
         Assert.Equal("90120.50", Show(app, "lastTextView"));
         Assert.Equal("99132.55", Show(app, "PriceEditText"));
+
+        // On a phone set to German, Kraken's decimal point is still read as one.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal("90120,50", Show(Run(), "lastTextView")); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -137,6 +144,11 @@ public class AppTests : IDisposable
         Go(app, "tap clearButton", "type BTCEditText 2", "tap calcButton");
         Assert.Equal("112.00", Show(app, "TotalEditText"));
         Assert.Equal("100.00", Show(app, "SOVEditText"));
+
+        // A last price that is no number stops Calc with a message, and Clear still works.
+        Go(app, "type lastTextView abc", "tap calcButton", "tap clearButton");
+        Assert.Contains("'abc'", Show(app, "messageTextView"));
+        Assert.Equal("(Value)", Show(app, "SOVEditText"));
     }
 
     [Fact]
