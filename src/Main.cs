@@ -194,8 +194,7 @@ namespace XTradeAssistant
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
-                messageTextView.Text = message;
+                messageTextView.Text = ex.Message;
 
             }
         }
@@ -427,7 +426,6 @@ namespace XTradeAssistant
 
                 //Symbols
                 TASymbol symbol = new TASymbol();
-                symbol = new TASymbol();
                 symbol.tickerSymbol = "BTC";
                 db.Insert(symbol);
 
@@ -556,8 +554,7 @@ namespace XTradeAssistant
                 lastTextView.Text = GetPriceBitstamp(currencyPair).ToString("0.00");
 
 
-                string updateTime = DateTime.Now.ToString("MM/dd/yy HH:mm");
-                updatedTextView.Text = updateTime;
+                updatedTextView.Text = DateTime.Now.ToString("MM/dd/yy HH:mm");
 
                 // Reparses the rounded text, so the price is based on the two-decimal value.
                 // Example: 100.00 at 10% gives 110.00.
@@ -570,8 +567,7 @@ namespace XTradeAssistant
             }
             catch (Exception exc)
             {
-                string message = exc.Message + "\nMake sure your are connected to the internet.";
-                messageTextView.Text = message;
+                messageTextView.Text = exc.Message + "\nMake sure your are connected to the internet.";
             }
         }
 
@@ -600,8 +596,7 @@ namespace XTradeAssistant
                 // Unlike Bitstamp, errors here reach the catch below and show a message.
                 lastTextView.Text = GetPriceKraken(currencyPair).ToString("0.00");
 
-                string updateTime = DateTime.Now.ToString("MM/dd/yy HH:mm");
-                updatedTextView.Text = updateTime;
+                updatedTextView.Text = DateTime.Now.ToString("MM/dd/yy HH:mm");
 
 
                 decimal marketPrice = decimal.Parse(lastTextView.Text);
@@ -614,8 +609,7 @@ namespace XTradeAssistant
             }
             catch (Exception exc)
             {
-                string message = exc.Message + "\nMake sure your are connected to the internet.";
-                messageTextView.Text = message;
+                messageTextView.Text = exc.Message + "\nMake sure your are connected to the internet.";
             }
         }
 
