@@ -25,7 +25,7 @@ namespace XTradeAssistant
     public class MainActivity : Activity
     {
         TextView lastTextView, updatedTextView, messageTextView;
-        EditText markupEditText, SOVEditText, TotalEditText, BTCEditText, PriceEditText, markup2EditText, WalletEditText, CustEditText;
+        EditText markupEditText, SOVEditText, TotalEditText, BTCEditText, PriceEditText, markupFlatEditText, WalletEditText, CustEditText;
         Button calcButton, priceButton, clearButton;
         Spinner exchangeSpinner, symbolSpinner, currencySpinner;
         /// <summary>
@@ -47,7 +47,7 @@ namespace XTradeAssistant
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.Main);
 
-            GetControls(out lastTextView, out updatedTextView, out markupEditText, out SOVEditText, out TotalEditText, out calcButton, out BTCEditText, out priceButton, out PriceEditText, out clearButton, out messageTextView, out exchangeSpinner, out symbolSpinner, out currencySpinner, out markup2EditText, out WalletEditText, out CustEditText);
+            GetControls(out lastTextView, out updatedTextView, out markupEditText, out SOVEditText, out TotalEditText, out calcButton, out BTCEditText, out priceButton, out PriceEditText, out clearButton, out messageTextView, out exchangeSpinner, out symbolSpinner, out currencySpinner, out markupFlatEditText, out WalletEditText, out CustEditText);
 
             try
             {
@@ -162,11 +162,11 @@ namespace XTradeAssistant
                 string markupFlatValue = GetSettingValue("MarkupFlat");
                 if (markupFlatValue != "")
                 {
-                    markup2EditText.Text = markupFlatValue;
+                    markupFlatEditText.Text = markupFlatValue;
                 }
                 else
                 {
-                    markup2EditText.Text = "0";
+                    markupFlatEditText.Text = "0";
                 }
 
                 // The first price is fetched from whichever exchange was restored above, so this
@@ -615,7 +615,7 @@ namespace XTradeAssistant
 
         void GetControls(out TextView lastTextView, out TextView updatedTextView, out EditText markupEditText, out EditText SOVEditText,
                         out EditText TotalEditText, out Button calcButton, out EditText BTCEditText, out Button priceButton, out EditText PriceEditText, out Button clearButton,
-                        out TextView messageTextView, out Spinner exchangeSpinner, out Spinner symbolSpinner, out Spinner currencySpinner, out EditText markup2EditText,
+                        out TextView messageTextView, out Spinner exchangeSpinner, out Spinner symbolSpinner, out Spinner currencySpinner, out EditText markupFlatEditText,
                         out EditText WalletEditText, out EditText CustEditText )
         {
             lastTextView = FindViewById<TextView>(Resource.Id.lastTextView);
@@ -632,7 +632,7 @@ namespace XTradeAssistant
             exchangeSpinner = FindViewById<Spinner>(Resource.Id.exchangeSpinner);
             symbolSpinner = FindViewById<Spinner>(Resource.Id.symbolSpinner);
             currencySpinner = FindViewById<Spinner>(Resource.Id.currencySpinner);
-            markup2EditText = FindViewById<EditText>(Resource.Id.MKUP2EditText);
+            markupFlatEditText = FindViewById<EditText>(Resource.Id.MKUP2EditText);
             WalletEditText = FindViewById<EditText>(Resource.Id.walletEditText);
             CustEditText = FindViewById<EditText>(Resource.Id.CustEditText);
 
@@ -702,9 +702,9 @@ namespace XTradeAssistant
             {
                 decimal btc = decimal.Parse(BTCEditText.Text);
                 decimal theTotal = btc * thePrice + markupflat;
-                decimal theSOV1 = btc * last;
+                decimal theSOV = btc * last;
                 TotalEditText.Text = theTotal.ToString("0.00");
-                SOVEditText.Text = theSOV1.ToString("0.00");
+                SOVEditText.Text = theSOV.ToString("0.00");
                 PriceEditText.Text = thePrice.ToString("0.00");
             }
 
@@ -762,7 +762,7 @@ namespace XTradeAssistant
         {
             decimal markupFlat=0;
 
-            var markupFlatValue = markup2EditText.Text;
+            var markupFlatValue = markupFlatEditText.Text;
             this.SetSettingValue("MarkupFlat", markupFlatValue);
 
             Decimal.TryParse(markupFlatValue, out markupFlat);
