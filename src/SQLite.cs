@@ -46,12 +46,9 @@ namespace XTradeAssistant
 
         public string currencyCode { get; set; }
 
-        /// <summary>
-        /// The labels are TASetting's names, but they print the currency name and code.
-        /// </summary>
         public override string ToString()
         {
-            return string.Format("[TASetting: ID={0}, settingName={1}, settingValue={2}]", ID, currencyName, currencyCode);
+            return string.Format("[TACurrency: ID={0}, currencyName={1}, currencyCode={2}]", ID, currencyName, currencyCode);
         }
 
 
